@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+
+namespace EasyPay.View
+{
+    /// <summary>
+    /// VipInfoTip.xaml 的交互逻辑
+    /// </summary>
+    public partial class VipInfoTip : UserControl
+    {
+        public VipInfoTip()
+        {
+            // Sets no DataContext, so bindings resolve against the parent's context.
+            InitializeComponent();
+        }
+    }
+}

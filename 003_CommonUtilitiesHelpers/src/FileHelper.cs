@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+
+namespace Common.Utilities.Helpers
+{
+    public class FileHelper
+    {
+        private static readonly IntPtr HFILE_ERROR = new IntPtr(-1);
+        private const int OF_READWRITE = 2;
+        private const int OF_SHARE_DENY_NONE = 0x40;
+
+        [DllImport("kernel32.dll")]
+        private static extern IntPtr _lopen(string lpPathName, int iReadWrite);
+
+        [DllImport("kernel32.dll")]
+        private static extern bool CloseHandle(IntPtr hObject);
+
+        #region Open File Extensions
+        /// <summary>
+        /// Returns null when the file does not exist, true when it cannot be opened for read and
+        /// write, and false otherwise; any open failure counts as in use, not only a sharing lock.
+        /// </summary>
+        public static bool? IsFileBeingUsed(string filePath)
+        {
+            string fileName = filePath;
+            if (!File.Exists(fileName))
+            {
+                return null;
+            }
+            // The handle is closed at once so this check does not itself hold the file open.
+            var ptr = _lopen(fileName, OF_READWRITE | OF_SHARE_DENY_NONE);
+
+            if (ptr == HFILE_ERROR)
+            {
+                return true;
+            }
+            CloseHandle(ptr);
+            return false;
+        }
+
+        #endregion
+    }
+}
