@@ -1,5 +1,4 @@
 using EasyPay.Model;
-using EasyPay.Utils;
 using EasyPay.View;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
