@@ -47,7 +47,7 @@ namespace AudioClips.Desktop
             // exactly. Otherwise this throws in the constructor, before the exception handlers
             // below are attached.
             string channelName = System.Configuration.ConfigurationManager.AppSettings["PackageChannel"].ToString();
-            platform = (NetPowAnalysisManager.DataServicesPlatform)Enum.Parse(typeof(NetPowAnalysisManager.DataServicesPlatform), channelName);
+            platform = (GoogleAnalysis.Shared.DataServicesPlatform)Enum.Parse(typeof(GoogleAnalysis.Shared.DataServicesPlatform), channelName);
             // Stores the channel as an int in AppDomain data under "ChannelName" for other code to
             // read.
             AppDomain.CurrentDomain.SetData("ChannelName", (int)platform);    

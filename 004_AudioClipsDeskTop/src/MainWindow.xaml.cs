@@ -22,6 +22,7 @@ namespace AudioClips.Desktop
 
         public MainWindow()
         {
+            InitializeComponent();
             Instance = this;
             Loaded += MainWindow_Loaded;
             Unloaded += MainWindow_Unloaded;

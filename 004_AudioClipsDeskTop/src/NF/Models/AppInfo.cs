@@ -9,6 +9,7 @@ namespace AudioClips.DeskTop.NF.Models
     {
         public string Version { get; set; } = "3.3.1";
         public string Name { get; set; } = "音频剪辑";
+        public string PackName { get; set; } = "windows.torlavex.audioclips";
         /// <summary>
         /// The analytics tracking ID is sent to the platform chosen below.
         /// </summary>

@@ -170,7 +170,7 @@ namespace AudioClips.DeskTop.NF.ViewModels
         /// <param name="obj">登录状态</param>
         private void DefaultAccount_CurrentLoginStatusChanged(LoginStatus obj)
         {
-            if (obj == LoginStatus.Success)
+            if (obj == LoginStatus.Suc)
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {

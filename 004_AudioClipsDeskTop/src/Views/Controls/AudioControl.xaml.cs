@@ -11,7 +11,6 @@ using AudioClips.Desktop.Handlers;
 using AudioClips.DeskTop.NF.Properties;
 using NAudioService.Shared.Enums;
 using NAudioService.Shared.Models;
-using Common.ControlLibrary.Models;
 using Point = System.Windows.Point;
 using System.Threading.Tasks;
 using Common.ControlLibrary.UserControls;

@@ -7,7 +7,6 @@ using AudioClips.DeskTop.NF.Properties;
 using AudioClips.DeskTop.NF.ViewModels;
 using AudioClips.DeskTop.NF.ViewModels.PageViewModels;
 using AudioClips.Desktop.Models;
-using AudioClips.Desktop.ViewModels;
 using AudioClips.Desktop.Views.Controls;
 using AudioClips.Desktop.Views.Windows;
 using EasyPay;

@@ -14,7 +14,6 @@ using AudioClips.DeskTop.NF.ViewModels;
 using AudioClips.DeskTop.NF.ViewModels.PageViewModels;
 using AudioClips.Desktop.Enums;
 using AudioClips.Desktop.Models;
-using AudioClips.Desktop.ViewModels;
 using AudioClips.Desktop.Views.Controls;
 using AudioClips.Desktop.Views.Windows;
 using EasyPay;
@@ -194,9 +193,7 @@ namespace AudioClips.Desktop.Views.Pages
                     if (await SimpleIoc.Default.GetInstance<AudioMergePageViewModel>().AudioMergeCommandAsync(sfd.FileName)
                         && File.Exists(sfd.FileName))
                     {
-                        // Unlike the clip page, this passes the path with Explorer's "/e,/select,"
-                        // prefix rather than the bare path.
-                        new MsgWindow(Application.Current.FindResource("Merge_Success")?.ToString() ?? "", @"/e,/select," + sfd.FileName) { Owner = Application.Current.MainWindow }.ShowDialog();
+                        new MsgWindow(Application.Current.FindResource("Merge_Success")?.ToString() ?? "", sfd.FileName) { Owner = Application.Current.MainWindow }.ShowDialog();
                         if (!SimpleIoc.Default.GetInstance<MainWindowViewModel>().IsVIP)
                         {
                             // A free save is spent only after a verified merge and only for

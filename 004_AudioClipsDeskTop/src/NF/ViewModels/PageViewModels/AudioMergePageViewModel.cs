@@ -170,7 +170,7 @@ namespace AudioClips.DeskTop.NF.ViewModels.PageViewModels
         /// 异步添加音频文件
         /// </summary>
         /// <param name="sourceFiles"></param>
-        public async void SetSourceAsync(string[] sourceFiles)
+        public async Task SetSourceAsync(string[] sourceFiles)
         {
             await Task.Run(() =>
             {
