@@ -44,6 +44,33 @@ namespace AudioClips.Tests
             }
         }
 
+        /// <summary>
+        /// The amplitude of one frequency in the samples of one channel.
+        /// </summary>
+        public static double Amplitude(float[] samples, int channels, int channel, double frequency, int sampleRate = 44100)
+        {
+            double sin = 0, cos = 0;
+            int frames = samples.Length / channels;
+            for (int i = 0; i < frames; i++)
+            {
+                double angle = 2 * Math.PI * frequency * i / sampleRate;
+                sin += samples[i * channels + channel] * Math.Sin(angle);
+                cos += samples[i * channels + channel] * Math.Cos(angle);
+            }
+            return 2 * Math.Sqrt(sin * sin + cos * cos) / frames;
+        }
+
+        /// <summary>
+        /// Runs Debian's ffmpeg, for input that NAudio cannot make.
+        /// </summary>
+        public static void FFmpeg(string arguments)
+        {
+            using (var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("ffmpeg", "-loglevel error -y " + arguments) { UseShellExecute = false }))
+            {
+                process.WaitForExit();
+            }
+        }
+
         public static double Peak(float[] samples, int from = 0, int count = -1)
         {
             double peak = 0;
