@@ -32,6 +32,7 @@ namespace AudioClips.Desktop
         {
             // Listens for (target, operation, payload) tuples only between Loaded and Unloaded.
             Messenger.Default.Register<(string, OperationType, object)>(this, MainWindowMessageAction);
+            (DataContext as AudioClips.DeskTop.NF.ViewModels.MainWindowViewModel)?.LoadedEventCommand.Execute(null);
         }
 
         private void MainWindow_Unloaded(object sender, RoutedEventArgs e)

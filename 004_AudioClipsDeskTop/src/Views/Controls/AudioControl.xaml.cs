@@ -62,6 +62,8 @@ namespace AudioClips.Desktop.Views.Controls
         {
             InitializeComponent();
             DataContextChanged += AudioControl_DataContextChanged;
+            // Status follows the clip's playback status.
+            SetBinding(StatusDependencyProperty, new System.Windows.Data.Binding(nameof(AudioObject.Status)));
 
             new Task(new Action(() =>
             {

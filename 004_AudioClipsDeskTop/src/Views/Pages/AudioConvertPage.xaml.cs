@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using AudioClips.DeskTop.NF.ViewModels.PageViewModels;
+using GalaSoft.MvvmLight.Ioc;
 
 namespace AudioClips.Desktop.Views.Pages
 {
@@ -19,6 +21,7 @@ namespace AudioClips.Desktop.Views.Pages
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
                 string[] fileList = (string[])e.Data.GetData(DataFormats.FileDrop);
+                SimpleIoc.Default.GetInstance<AudioConvertPageViewModel>().SetSourceAsync(fileList);
             }
         }
         #endregion
