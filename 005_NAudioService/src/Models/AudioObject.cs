@@ -96,10 +96,16 @@ namespace NAudioService.Shared.Models
             Status = PlayStatus.Play;
         }
 
+        /// <summary>
+        /// Pauses playback; a clip that is not playing stays as it is.
+        /// </summary>
         public void Pause()
         {
-            _waveOut?.Pause();
-            Status = PlayStatus.Pause;
+            if (Status == PlayStatus.Play)
+            {
+                _waveOut.Pause();
+                Status = PlayStatus.Pause;
+            }
         }
 
         /// <summary>
