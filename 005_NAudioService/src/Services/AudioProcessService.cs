@@ -17,7 +17,7 @@ namespace NAudioService.Shared.Services
         /// </summary>
         public static bool AudioCombine(AudioObject[] items, string targetPath, Action<double> progress)
         {
-            return Join(items.Where(item => item != null).ToArray(), targetPath, progress, item => (TimeSpan.Zero, item.TotalTime), true);
+            return Join(items, targetPath, progress, item => (TimeSpan.Zero, item.TotalTime), true);
         }
 
         /// <summary>
