@@ -15,7 +15,6 @@ namespace NAudioService.Shared.Models
     /// </summary>
     public class AudioObject : INotifyPropertyChanged
     {
-        private readonly string _path;
         private readonly AudioFileReader _reader;
         private WaveOutEvent _waveOut;
         private (TimeSpan Start, TimeSpan End)? _fadeInterval;
@@ -30,12 +29,14 @@ namespace NAudioService.Shared.Models
 
         public AudioObject(string path)
         {
-            _path = path;
+            FilePath = path;
             _reader = new AudioFileReader(path);
             SelectionInterval = (TimeSpan.Zero, _reader.TotalTime);
         }
 
-        public string FileName => Path.GetFileName(_path);
+        internal string FilePath { get; }
+
+        public string FileName => Path.GetFileName(FilePath);
 
         public TimeSpan TotalTime => _reader.TotalTime;
 
@@ -137,7 +138,7 @@ namespace NAudioService.Shared.Models
             _fadeInterval = null;
             try
             {
-                using (var reader = new AudioFileReader(_path))
+                using (var reader = new AudioFileReader(FilePath))
                 {
                     return AudioWriter.Write(Read(reader, interval, fade), targetPath);
                 }
@@ -162,8 +163,6 @@ namespace NAudioService.Shared.Models
             return provider;
         }
 
-        internal string FilePath => _path;
-
         /// <summary>
         /// The waveform of the whole file in PenColor on BackgroundColor.
         /// </summary>
@@ -173,7 +172,7 @@ namespace NAudioService.Shared.Models
             {
                 const int width = 1000, height = 200;
                 var bitmap = new Bitmap(width, height);
-                using (var reader = new AudioFileReader(_path))
+                using (var reader = new AudioFileReader(FilePath))
                 using (var graphics = Graphics.FromImage(bitmap))
                 using (var pen = new SolidBrush(PenColor))
                 {
