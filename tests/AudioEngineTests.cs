@@ -42,7 +42,7 @@ namespace AudioClips.Tests
         public async System.Threading.Tasks.Task WaveformShowsThePenWhereThereIsSoundAndOnlyTheBackgroundInSilence()
         {
             Color pen = Color.FromArgb(255, 170, 0, 255), background = Color.FromArgb(255, 0x6a, 0x1b, 0x9a);
-            var audio = new AudioObject(Media.Wave(_folder, "half.wav", Media.Tone(441, 0.8, 1), Media.Tone(0, 0, 1))) { PenColor = pen, BackgroundColor = background };
+            var audio = new AudioObject(Media.Wave(_folder, "half.wav", Media.Tone(441, 0.8, 2, 2), Media.Tone(0, 0, 2, 2))) { PenColor = pen, BackgroundColor = background };
 
             using (var image = new Bitmap(await audio.AudioVisualAsync()))
             {

@@ -178,7 +178,8 @@ namespace NAudioService.Shared.Models
                 {
                     graphics.Clear(BackgroundColor);
                     long samples = reader.Length / (reader.WaveFormat.BitsPerSample / 8);
-                    int perColumn = (int)Math.Max(1, (samples + width - 1) / width);
+                    int channels = reader.WaveFormat.Channels;
+                    int perColumn = (int)Math.Max(1, (samples / channels + width - 1) / width) * channels;
                     var buffer = new float[perColumn];
                     for (int x = 0; x < width; x++)
                     {
