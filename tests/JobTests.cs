@@ -27,9 +27,10 @@ namespace AudioClips.Tests
             Assert.True(await page.AudioClipsCommandAsync(plain));
             Assert.Equal(66150, Media.Samples(plain).Length);
 
+            // Under a culture that writes decimals with a comma, the filter keeps its points.
             page.SourceAudio.PlayVolume = 50;
             string quiet = Path.Combine(_folder, "quiet.wav");
-            Assert.True(await page.AudioClipsCommandAsync(quiet));
+            Assert.True(await Media.InGerman(() => page.AudioClipsCommandAsync(quiet)));
             Assert.InRange(Media.Peak(Media.Samples(quiet)), 0.35, 0.45);
         }
 
@@ -39,12 +40,13 @@ namespace AudioClips.Tests
             Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "AudioClips"));
             var page = new AudioMergePageViewModel();
             var first = new AudioObject(Media.Wave(_folder, "first.wav", Media.Tone(441, 0.5, 2))) { SelectionInterval = (TimeSpan.Zero, TimeSpan.FromSeconds(1)) };
-            var second = new AudioObject(Media.Wave(_folder, "second.wav", Media.Tone(882, 0.5, 2))) { SelectionInterval = (TimeSpan.FromSeconds(0.5), TimeSpan.FromSeconds(2)) };
+            var second = new AudioObject(Media.Wave(_folder, "second.wav", Media.Tone(882, 0.5, 2))) { SelectionInterval = (TimeSpan.FromSeconds(0.5), TimeSpan.FromSeconds(2)), PlayVolume = 50 };
             page.AudioObservableCollection.Insert(page.AudioObservableCollection.Count - 1, first);
             page.AudioObservableCollection.Insert(page.AudioObservableCollection.Count - 1, second);
 
+            // The second clip's volume passes through ffmpeg under a comma culture.
             string target = Path.Combine(_folder, "merged.wav");
-            Assert.True(await page.AudioMergeCommandAsync(target));
+            Assert.True(await Media.InGerman(() => page.AudioMergeCommandAsync(target)));
             Assert.InRange(Media.Samples(target).Length, 44100 * 2.5 - 100, 44100 * 2.5 + 100);
         }
 

@@ -71,6 +71,23 @@ namespace AudioClips.Tests
             }
         }
 
+        /// <summary>
+        /// Runs a step under German settings, which write 0.5 as "0,5".
+        /// </summary>
+        public static async System.Threading.Tasks.Task<T> InGerman<T>(Func<System.Threading.Tasks.Task<T>> step)
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                return await step();
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
+
         public static double Peak(float[] samples, int from = 0, int count = -1)
         {
             double peak = 0;

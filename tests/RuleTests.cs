@@ -1,6 +1,7 @@
 using System.IO;
 using AudioClips.Desktop.Services;
 using AudioClips.DeskTop.NF.Help;
+using AudioClips.DeskTop.NF.Models;
 using AudioClips.DeskTop.NF.ViewModels;
 using Xunit;
 
@@ -35,6 +36,23 @@ namespace AudioClips.Tests
             config.UsedCount = 1;
             Assert.Equal(2, config.Remain);
             Assert.Equal(1, new ConfigViewModel().UsedCount);
+
+            // An emptied config file loads as a new one.
+            File.WriteAllText(ConfigViewModel._configPath, "");
+            Assert.Equal(3, new ConfigViewModel().Remain);
+        }
+
+        [Fact]
+        public void FileMD5IsTheHashOfTheFilesBytes()
+        {
+            string song = Media.Wave(_folder, "song.wav", Media.Tone(441, 0.5, 15)), empty = Path.Combine(_folder, "empty.wav");
+            File.WriteAllBytes(empty, new byte[0]);
+
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                Assert.Equal(System.BitConverter.ToString(md5.ComputeHash(File.ReadAllBytes(song))).Replace("-", ""), LantanexJsonModel.GetFileMD5(song));
+            }
+            Assert.Equal("D41D8CD98F00B204E9800998ECF8427E", LantanexJsonModel.GetFileMD5(empty));
         }
 
         [Fact]

@@ -116,9 +116,8 @@ namespace AudioClips.DeskTop.NF.Models
         
         public string GetTimeStamp()
         {
-            // Seconds since 1970-01-01, measured from the local clock and rounded to a whole
-            // number.
-            return Convert.ToInt64((DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
+            // Seconds since 1970-01-01 UTC, rounded to a whole number.
+            return Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds).ToString();
         }
 
         public string GetNoncestr()
@@ -179,8 +178,13 @@ namespace AudioClips.DeskTop.NF.Models
             }
             if (offset >= file.Length)
             {
+                // An empty file has no final block yet; the hash is then that of no bytes.
+                if (file.Length == 0)
+                {
+                    md5.TransformFinalBlock(buffer, 0, 0);
+                }
                 file.Close();
-                byte[] result = md5.ComputeHash(md5.Hash, 0, md5.Hash.Length);
+                byte[] result = md5.Hash;
                 md5.Clear();
                 StringBuilder sb = new StringBuilder(32);
                 for (int i = 0; i < result.Length; i++)

@@ -81,7 +81,8 @@ namespace AudioClips.DeskTop.NF.ViewModels
                 {
                     byte[] file = new byte[fs.Length];
                     fs.Read(file, 0, (int)fs.Length);
-                    _config = JsonConvert.DeserializeObject<ConfigModel>(Encoding.UTF8.GetString(file));
+                    // An empty file reads as null and is taken as a new config, like a missing one.
+                    _config = JsonConvert.DeserializeObject<ConfigModel>(Encoding.UTF8.GetString(file)) ?? new ConfigModel();
                     fs.Close();
                 }
             }

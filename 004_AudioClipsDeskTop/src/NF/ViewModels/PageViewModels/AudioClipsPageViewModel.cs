@@ -116,7 +116,7 @@ namespace AudioClips.DeskTop.NF.ViewModels.PageViewModels
                     // 1、剪切
                     var clipsResult = SourceAudio.AudioCut(tempSource, SourceAudio.SelectionInterval);
                     // 2、转换调整音量大小/音频播放速度
-                    return AdjustVolumeSpeed(tempSource, targetPath);
+                    return clipsResult && AdjustVolumeSpeed(tempSource, targetPath);
                 }
             });
         }
@@ -129,7 +129,7 @@ namespace AudioClips.DeskTop.NF.ViewModels.PageViewModels
         /// <returns>是否转码成功</returns>
         private bool AdjustVolumeSpeed(string sourcePath, string outPath)
         {
-            var parm = $"-i \"{sourcePath}\" -filter:a \"volume = {SourceAudio.PlayVolume / 100f},atempo = {SourceAudio.PlaySpeed}\" \"{outPath}\" -y";
+            var parm = FormattableString.Invariant($"-i \"{sourcePath}\" -filter:a \"volume = {SourceAudio.PlayVolume / 100f},atempo = {SourceAudio.PlaySpeed}\" \"{outPath}\" -y");
             // 调用FFmpeg进行文件转换
             return RunProcess.RunFFmpegProcess(parm, outPath);
         }

@@ -9,6 +9,7 @@ using GalaSoft.MvvmLight.Ioc;
 using NAudio.Wave;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System;
@@ -311,9 +312,10 @@ public class AudioConvertPageViewModel : ViewModelBase
                 }
                 else
                 {
+                    // The device is stopped before its reader is closed, and Init opens it again.
+                    _waveOutEvent?.Dispose();
                     AudioReader?.Close();
                     this.AudioReader = new AudioFileReader(SelectedAudioInfo.FilePath);
-                    _waveOutEvent?.Dispose();
                     this._waveOutEvent.Init(AudioReader);
                     this._waveOutEvent.Stop();
                     this._waveOutEvent.Play();
@@ -335,8 +337,11 @@ public class AudioConvertPageViewModel : ViewModelBase
     private void OpenFolder()
     {
         // "/select," opens Explorer with the file highlighted. The quotes keep paths with spaces
-        // intact.
-        Process.Start("Explorer.exe", "/select,\"" + SelectedAudioInfo.FilePath + "\"");
+        // intact. Nothing happens when no file is selected.
+        if (SelectedAudioInfo != null)
+        {
+            Process.Start("Explorer.exe", "/select,\"" + SelectedAudioInfo.FilePath + "\"");
+        }
     }
 
     /// <summary>
@@ -377,7 +382,8 @@ public class AudioConvertPageViewModel : ViewModelBase
             {
                 Task.Run(delegate
                 {
-                    foreach (AudioInfo audio in AudioInfos)
+                    // A copy of the list, so files added or removed meanwhile do not stop the batch.
+                    foreach (AudioInfo audio in AudioInfos.ToList())
                     {
                         // A progress handler is attached for each file and cleared after it. For
                         // example, 30 s done of a 120 s duration gives Process 25.
@@ -416,6 +422,10 @@ public class AudioConvertPageViewModel : ViewModelBase
                             Process.Start("Explorer.exe", "/select,\"" + filePath + "\"");
                             AnalysisServices.SendDataBuriedPoint("伴奏提取成功");
                         }
+                        else
+                        {
+                            audio.StateInFFmepg = AudioInfo.VideoStateInFFmepg.Noting;
+                        }
                         RunProcess.Action = null;
                     }
                 });
@@ -434,7 +444,8 @@ public class AudioConvertPageViewModel : ViewModelBase
     {
         base.Cleanup();
         AudioInfos?.Clear();
-        this._waveOutEvent?.Stop();
+        // Dispose stops the device and frees it; PlayAudio's Init opens it again.
+        this._waveOutEvent?.Dispose();
         AudioReader?.Close();
     }
 }

@@ -114,10 +114,10 @@ namespace AudioClips.DeskTop.NF.ViewModels.PageViewModels
                      if (audioObject == null)
                          break;
                      // The temp file takes the target's extension, so every intermediate already
-                     // has the output format. Timestamps are to the millisecond.
-                     var tempCutPath = Path.Combine(Path.GetTempPath(), "AudioClips\\" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + Path.GetExtension(targetPath));
+                     // has the output format. Each name is a new GUID, so no two files share a path.
+                     var tempCutPath = Path.Combine(Path.GetTempPath(), "AudioClips\\" + Guid.NewGuid().ToString("N") + Path.GetExtension(targetPath));
                      audioObject.AudioCut(tempCutPath, audioObject.SelectionInterval);
-                     var tempAdjustPath = Path.Combine(Path.GetTempPath(), "AudioClips\\" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + Path.GetExtension(targetPath));
+                     var tempAdjustPath = Path.Combine(Path.GetTempPath(), "AudioClips\\" + Guid.NewGuid().ToString("N") + Path.GetExtension(targetPath));
                      // A clip whose volume/speed pass fails is left out of the merge, and no error
                      // is reported.
                      if (AdjustVolumeSpeed(tempCutPath, audioObject, tempAdjustPath))
@@ -150,7 +150,7 @@ namespace AudioClips.DeskTop.NF.ViewModels.PageViewModels
         {
             // Volume is a percentage scaled to a factor, e.g. PlayVolume 150 gives volume=1.5.
             // Speed is passed to atempo unchanged. -y overwrites outPath.
-            return RunProcess.RunFFmpegProcess($"-i \"{inputPath}\" -filter:a \"volume = {audioObject.PlayVolume / 100f},atempo = {audioObject.PlaySpeed}\" \"{outPath}\" -y", outPath);
+            return RunProcess.RunFFmpegProcess(FormattableString.Invariant($"-i \"{inputPath}\" -filter:a \"volume = {audioObject.PlayVolume / 100f},atempo = {audioObject.PlaySpeed}\" \"{outPath}\" -y"), outPath);
         }
 
         /// <summary>
@@ -186,18 +186,27 @@ namespace AudioClips.DeskTop.NF.ViewModels.PageViewModels
                         });
                         break;
                     }
-                    // 500 * 1024 * 1024 = 524,288,000 bytes. The flag is static, so the tip
-                    // appears at most once per process, even across page instances.
-                    if (_largeFileTip && new FileInfo(sourceFile).Length > 500 * 1024 * 1024)
+                    AudioObject ao;
+                    try
                     {
-                        Messenger.Default.Send(new ValueTuple<string, OperationType, object>("MainWindow", OperationType.MsgWindow, Application.Current.FindResource("SourceFileIsTooLarge")));
-                        _largeFileTip = false;
+                        // 500 * 1024 * 1024 = 524,288,000 bytes. The flag is static, so the tip
+                        // appears at most once per process, even across page instances.
+                        if (_largeFileTip && new FileInfo(sourceFile).Length > 500 * 1024 * 1024)
+                        {
+                            Messenger.Default.Send(new ValueTuple<string, OperationType, object>("MainWindow", OperationType.MsgWindow, Application.Current.FindResource("SourceFileIsTooLarge")));
+                            _largeFileTip = false;
+                        }
+                        ao = new AudioObject(sourceFile)
+                        {
+                            PenColor = ColorItems.Item1,
+                            BackgroundColor = ColorItems.Item2
+                        };
                     }
-                    AudioObject ao = new AudioObject(sourceFile)
+                    catch (Exception)
                     {
-                        PenColor = ColorItems.Item1,
-                        BackgroundColor = ColorItems.Item2
-                    };
+                        // A missing, locked or unreadable file is skipped; the others are still added.
+                        continue;
+                    }
                     Application.Current.Dispatcher.Invoke((Action)delegate
                     {
                         // Count - 1 keeps the null entry last. The insert runs on the dispatcher
@@ -226,8 +235,9 @@ namespace AudioClips.DeskTop.NF.ViewModels.PageViewModels
             _audioPlayThread = new Thread((ThreadStart)delegate
             {
                 // Only the first clip is started here. Each later clip is started by the status
-                // handler when the previous one leaves the Play state.
-                _audioPlayList = AudioObservableCollection.GetEnumerator();
+                // handler when the previous one leaves the Play state. The preview walks a copy of
+                // the list, so adding or removing a clip meanwhile does not break it.
+                _audioPlayList = AudioObservableCollection.ToList().GetEnumerator();
                 if (_audioPlayList.MoveNext() && _audioPlayList.Current != null)
                 {
                     _audioPlayList.Current.CurrentTime = _audioPlayList.Current.SelectionInterval.Item1;

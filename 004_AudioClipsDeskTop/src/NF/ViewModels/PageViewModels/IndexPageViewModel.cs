@@ -77,7 +77,7 @@ public class IndexPageViewModel : ViewModelBase
     /// </summary>
     public void AudioConvertClicked()
     {
-        _ampvm.Cleanup();
+        _audioConvertPageViewModel.Cleanup();
         _navigationService.NavigateTo("AudioConvertPage");
     }
 
