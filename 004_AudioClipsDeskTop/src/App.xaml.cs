@@ -40,8 +40,8 @@ namespace AudioClips.Desktop
                 FirstLaunchUnixTime = ((DateTimeOffset)info.CreationTime).ToUnixTimeMilliseconds();
                 FirstLaunchTime = info.CreationTime.ToString("yyyy-MM-dd HH:mm:ss");
             }
-            // The install folder's last write time is reported as this launch time.
-            long LastLaunchUnixTime = ((DateTimeOffset)info.LastWriteTime).ToUnixTimeMilliseconds(); //应用本次启动时间
+            // The current time is reported as this launch time.
+            long LastLaunchUnixTime = DateTimeOffset.Now.ToUnixTimeMilliseconds(); //应用本次启动时间
 
             // PackageChannel must exist in app config and match a DataServicesPlatform name
             // exactly. Otherwise this throws in the constructor, before the exception handlers

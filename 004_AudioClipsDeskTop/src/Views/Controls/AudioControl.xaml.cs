@@ -48,11 +48,16 @@ namespace AudioClips.Desktop.Views.Controls
 
         private event EventHandler<PlayStatus> PlayStatusChangedEventHandler;
 
+        /// <summary>
+        /// Set when the control is unloaded; the polling loop then ends.
+        /// </summary>
+        private volatile bool _unloaded;
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Starts a polling loop that runs about 30 times a second (one pass every 33 ms) for as
-        /// long as the control exists. Each pass hops onto the UI thread, because the DataContext
+        /// Starts a polling loop that runs about 30 times a second (one pass every 33 ms) until
+        /// the control is unloaded. Each pass hops onto the UI thread, because the DataContext
         /// and these properties belong to the dispatcher. If playback has reached EndValue, it
         /// pauses and rewinds to StartValue. It then raises CurrentValue so bound sliders follow
         /// playback. Any exception, for example Invoke failing during shutdown, silently ends the
@@ -69,7 +74,7 @@ namespace AudioClips.Desktop.Views.Controls
             {
                 try
                 {
-                    while (true)
+                    while (!_unloaded)
                     {
                         Application.Current?.Dispatcher.Invoke(new Action(() =>
                         {
@@ -407,11 +412,12 @@ namespace AudioClips.Desktop.Views.Controls
         }
 
         /// <summary>
-        /// Stops playback when the control leaves the tree, and swallows any failure so unloading
-        /// continues.
+        /// Stops playback and the polling loop when the control leaves the tree, and swallows any
+        /// failure so unloading continues.
         /// </summary>
         private void Control_AudioControl_Unloaded(object sender, RoutedEventArgs e)
         {
+            _unloaded = true;
             try
             {
                 if (DataContext != null && DataContext is AudioObject ctx)
@@ -434,8 +440,13 @@ namespace AudioClips.Desktop.Views.Controls
             System.Drawing.Image? image = await ao.AudioVisualAsync();
             if (image != null)
             {
-                // ToBitmapSource is called on a Bitmap copy of the returned image.
-                SliderBackgroundSource = new Bitmap(image).ToBitmapSource();
+                // ToBitmapSource is called on a Bitmap copy of the returned image; both are
+                // released once the source is made.
+                using (image)
+                using (var bitmap = new Bitmap(image))
+                {
+                    SliderBackgroundSource = bitmap.ToBitmapSource();
+                }
             }
             Border_Loading.Visibility = Visibility.Collapsed;
         }

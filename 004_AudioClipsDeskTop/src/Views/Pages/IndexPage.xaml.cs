@@ -104,8 +104,9 @@ namespace AudioClips.Desktop.Views.Pages
                     if (vals.Length == 1)
                     {
                         // This is a substring test on the raw filter text. It is case-sensitive,
-                        // unlike FilePathVertify, which lowers the extension first.
-                        if (Properties.Resources.OpenVideoFileType.Contains(Path.GetExtension(vals.First())))
+                        // unlike FilePathVertify, which lowers the extension first. A path with no
+                        // extension, such as a folder, is refused.
+                        if (Path.HasExtension(vals.First()) && Properties.Resources.OpenVideoFileType.Contains(Path.GetExtension(vals.First())))
                         {
                             AnalysisServices.SendDataBuriedPoint("首页-音频提取");
 
@@ -137,7 +138,7 @@ namespace AudioClips.Desktop.Views.Pages
 
                     if (vals.Length == 1)
                     {
-                        if (Properties.Resources.OpenAudioFileType.Contains(Path.GetExtension(vals.First())))
+                        if (Path.HasExtension(vals.First()) && Properties.Resources.OpenAudioFileType.Contains(Path.GetExtension(vals.First())))
                         {
                             AnalysisServices.SendDataBuriedPoint("首页-伴奏提取");
 
@@ -161,9 +162,9 @@ namespace AudioClips.Desktop.Views.Pages
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
-                // Dropped files whose extension does not appear in the audio filter are discarded.
-                // No existence check is made here, unlike the clip and merge drops.
-                string[] files = ((string[])e.Data.GetData(DataFormats.FileDrop)).Where(x => Properties.Resources.OpenAudioFileType.Contains(Path.GetExtension(x))).ToArray();
+                // Dropped files with no extension, or one that does not appear in the audio filter,
+                // are discarded. No existence check is made here, unlike the clip and merge drops.
+                string[] files = ((string[])e.Data.GetData(DataFormats.FileDrop)).Where(x => Path.HasExtension(x) && Properties.Resources.OpenAudioFileType.Contains(Path.GetExtension(x))).ToArray();
                 if (files.Length > 0)
                 {
                     AnalysisServices.SendDataBuriedPoint("首页-格式转化");
