@@ -140,12 +140,12 @@ namespace Common.ControlLibrary.UserControls
                 return;
             }
 
-            // Pixels per unit, with 32 px held back for the track ends. For example, width 232,
-            // Minimum 0 and Maximum 100 give s = 2. StartValue 20 then puts the left mask edge at
-            // 55, and EndValue 80 puts the right mask edge at 177.
+            // Pixels per unit, with 32 px held back for the track ends; values count from Minimum.
+            // For example, width 232, Minimum 0 and Maximum 100 give s = 2. StartValue 20 then
+            // puts the left mask edge at 55, and EndValue 80 puts the right mask edge at 177.
             var s = (ActualWidth - 32) / (Maximum - Minimum);
-            var s1 = s * StartValue + 15;
-            var s2 = s * (EndValue) + 17;
+            var s1 = s * (StartValue - Minimum) + 15;
+            var s2 = s * (EndValue - Minimum) + 17;
             // The left mask covers from 0 to s1 and the right mask covers from s2 onward. The area
             // between them stays unshaded.
             StartRect = new Rect(0, 0, s1, ActualHeight);

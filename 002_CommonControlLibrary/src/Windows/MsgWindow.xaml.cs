@@ -53,6 +53,7 @@ namespace Common.ControlLibrary.Windows
         private MsgWindow(string title, EventHandler<string> buttonClickCallBack, params string[] buttons)
         {
             InitializeComponent();
+            Title = title;
             DataContext = this;
             // The callback is assigned, not added, so it replaces any earlier handler.
             ButtonClickedEventHandler = buttonClickCallBack;
