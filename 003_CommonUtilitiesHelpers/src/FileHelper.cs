@@ -6,12 +6,12 @@ namespace Common.Utilities.Helpers
 {
     public class FileHelper
     {
-        private static readonly IntPtr HFILE_ERROR = new IntPtr(-1);
+        private const int HFILE_ERROR = -1;
         private const int OF_READWRITE = 2;
         private const int OF_SHARE_DENY_NONE = 0x40;
 
         [DllImport("kernel32.dll")]
-        private static extern IntPtr _lopen(string lpPathName, int iReadWrite);
+        private static extern int _lopen(string lpPathName, int iReadWrite);
 
         [DllImport("kernel32.dll")]
         private static extern bool CloseHandle(IntPtr hObject);
@@ -35,7 +35,7 @@ namespace Common.Utilities.Helpers
             {
                 return true;
             }
-            CloseHandle(ptr);
+            CloseHandle(new IntPtr(ptr));
             return false;
         }
 
