@@ -14,6 +14,7 @@ namespace EasyPay.View
             var viewModel = new BuyVIPViewModel();
             this.DataContext = viewModel;
             Loaded += (sender, e) => viewModel.LoadCommand.Execute(null);
+            Unloaded += (sender, e) => viewModel.Cleanup();
         }
     }
 }

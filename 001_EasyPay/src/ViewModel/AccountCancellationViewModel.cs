@@ -106,11 +106,13 @@ namespace EasyPay.ViewModel
                 }
                 catch (Exception ex)
                 {
-
+                    // The account was not cancelled: the user is told and the dialog stays open.
+                    MessageBox.Show(ex.Message);
+                    return;
                 }
 
-                // Reached after success, a rejected result or an exception alike, so once the
-                // request is tried the dialog closes.
+                // Reached after success or a rejected result, so once the request is answered the
+                // dialog closes.
                 CloseAction?.Invoke();
             }
         }

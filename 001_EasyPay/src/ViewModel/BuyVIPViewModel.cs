@@ -361,6 +361,16 @@ namespace EasyPay.ViewModel
             }
         }
 
+        /// <summary>
+        /// Leaves the shared account's status events when the dialog goes away.
+        /// </summary>
+        public override void Cleanup()
+        {
+            UserAccountHelper.DefaultAccount.CurrentLoginStatusChanged -= DefaultAccount_CurrentLoginStatusChanged;
+            UserAccountHelper.DefaultAccount.CurrentPrivilegeStatusChanged -= DefaultAccount_CurrentPrivilegeStatusChanged;
+            base.Cleanup();
+        }
+
         private void DefaultAccount_CurrentPrivilegeStatusChanged(PrivilegeStatus obj)
         {
             GetPrivilegeMessage();
@@ -544,7 +554,7 @@ namespace EasyPay.ViewModel
             {
                 GoogleAnalysis.Shared.AnalysisServices.SendDataBuriedPoint("音频剪辑-促销窗-立即购买");
             }
-            // Blocks the command through CanPurchase while login and plan lookup run.
+            // Blocks the command through CanPurchase while login, plan lookup and payment run.
             PurchaseDoubleClickPrevent = true;
             if (UserLoginStatus == LoginStatus.Fail)
             {
@@ -566,7 +576,7 @@ namespace EasyPay.ViewModel
                 // Matches on price with the ￥ prefix trimmed and on the store key. FirstOrDefault
                 // yields null when nothing matches.
                 PrivilegeItem purchase = UserAccountHelper.DefaultAccount.Privileges.FirstOrDefault(v => v.Price == SelectedPurchaseItem.Price.TrimStart(new char[] { '￥' }) && v.Key == SelectedPurchaseItem.StoreID);
-                DoPurchase(purchase, arg);
+                await DoPurchase(purchase, arg);
             }
             PurchaseDoubleClickPrevent = false;
         }
@@ -575,7 +585,7 @@ namespace EasyPay.ViewModel
         /// On win32 the user pays directly and then logs in again to refresh VIP state. Other
         /// platforms show the QR dialog, wait for it to close, then reload the user.
         /// </summary>
-        private async void DoPurchase(PrivilegeItem privilegeItem, string arg)
+        private async System.Threading.Tasks.Task DoPurchase(PrivilegeItem privilegeItem, string arg)
         {
             if (UserAccountHelper.DefaultAccount.CurrentPlatform == Platform.win32)
             {
@@ -604,8 +614,8 @@ namespace EasyPay.ViewModel
                 await UserAccountHelper.DefaultAccount.DefaultUserLoginAsync(false);
 
                 // The QR dialog's result is ignored, so success is judged only by IsVIP after the
-                // reload.
-                if (UserAccountHelper.DefaultAccount.User.IsVIP)
+                // reload; a reload that brings back no user counts as a failed purchase.
+                if (UserAccountHelper.DefaultAccount.User?.IsVIP == true)
                 {
                     SendBuyInfo(privilegeItem, arg);
                 }
