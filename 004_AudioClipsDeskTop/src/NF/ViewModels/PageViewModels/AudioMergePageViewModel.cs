@@ -204,7 +204,7 @@ namespace AudioClips.DeskTop.NF.ViewModels.PageViewModels
                     }
                     catch (Exception)
                     {
-                        // A missing, locked or unreadable file is skipped; the others are still added.
+                        // A missing, locked or unreadable file is skipped; the rest are added.
                         continue;
                     }
                     Application.Current.Dispatcher.Invoke((Action)delegate
