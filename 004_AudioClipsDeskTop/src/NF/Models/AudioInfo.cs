@@ -174,20 +174,20 @@ public class AudioInfo : INotifyPropertyChanged
     /// <summary>
     /// Conversion state of one file. The three Is… properties below mirror it for bindings.
     /// </summary>
-    public enum VideoStateInFFmepg
+    public enum VideoStateInFFmpeg
     {
         Noting,
         Executing,
         Executed,
     }
 
-    VideoStateInFFmepg stateInFFmepg;
-    public VideoStateInFFmepg StateInFFmepg
+    VideoStateInFFmpeg stateInFFmpeg;
+    public VideoStateInFFmpeg StateInFFmpeg
     {
-        get => stateInFFmepg;
+        get => stateInFFmpeg;
         set
         {
-            stateInFFmepg = value;
+            stateInFFmpeg = value;
             // The flags are derived from the state, so all three are raised on every change.
             RaisePropertyChanged("IsNotingStateInFFmpeg");
             RaisePropertyChanged("IsExecutingInFFmpeg");
@@ -197,16 +197,16 @@ public class AudioInfo : INotifyPropertyChanged
 
     public bool IsNotingStateInFFmpeg
     {
-        get => this.StateInFFmepg == VideoStateInFFmepg.Noting;
+        get => this.StateInFFmpeg == VideoStateInFFmpeg.Noting;
     }
 
     public bool IsExecutingInFFmpeg
     {
-        get => this.StateInFFmepg == VideoStateInFFmepg.Executing;
+        get => this.StateInFFmpeg == VideoStateInFFmpeg.Executing;
     }
 
     public bool IsExecutedInFFmpeg
     {
-        get => this.StateInFFmepg == VideoStateInFFmepg.Executed;
+        get => this.StateInFFmpeg == VideoStateInFFmpeg.Executed;
     }
 }

@@ -411,20 +411,20 @@ public class AudioConvertPageViewModel : ViewModelBase
                         // rate chosen means the source rate is kept.
                         string decodeFormat = audio.ConvertAudioDecodeFormat ?? audio.ConvertAudioFormat.ValidFormats[0].Name;
                         string sampleFormat = audio.ConvertAudioSampleRate ?? audio.AudioSampleRate;
-                        audio.StateInFFmepg = AudioInfo.VideoStateInFFmepg.Executing;
+                        audio.StateInFFmpeg = AudioInfo.VideoStateInFFmpeg.Executing;
                         // -ac 2 always forces stereo output.
                         if (RunProcess.RunFFmpegProcess("-i \"" + audio.FilePath + "\" -f " + audio.ConvertAudioFormat.Description + " -acodec " + decodeFormat + " -ac 2 -ar " + sampleFormat + " \"" + filePath + "\"", filePath))
                         {
                             // The used count rises only for successful conversions, so a failed
                             // file costs nothing.
                             ConfigViewModel.Instance.UsedCount++;
-                            audio.StateInFFmepg = AudioInfo.VideoStateInFFmepg.Executed;
+                            audio.StateInFFmpeg = AudioInfo.VideoStateInFFmpeg.Executed;
                             Process.Start("Explorer.exe", "/select,\"" + filePath + "\"");
                             AnalysisServices.SendDataBuriedPoint("伴奏提取成功");
                         }
                         else
                         {
-                            audio.StateInFFmepg = AudioInfo.VideoStateInFFmepg.Noting;
+                            audio.StateInFFmpeg = AudioInfo.VideoStateInFFmpeg.Noting;
                         }
                         RunProcess.Action = null;
                     }
