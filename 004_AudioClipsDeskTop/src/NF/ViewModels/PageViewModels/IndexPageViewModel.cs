@@ -25,14 +25,14 @@ public class IndexPageViewModel : ViewModelBase
     IFrameNavigationService _navigationService;
 
     /// <summary>
-    /// 音频提取器页面视图模型
+    /// 音频剪辑页面视图模型
     /// </summary>
-    AudioClipsPageViewModel _acpvm;
+    AudioClipsPageViewModel _audioClipsPageViewModel;
 
     /// <summary>
     /// 音频合并器页面视图模型
     /// </summary>
-    AudioMergePageViewModel _ampvm;
+    AudioMergePageViewModel _audioMergePageViewModel;
 
     /// <summary>
     /// 音频格式转换器页面视图模型
@@ -42,12 +42,12 @@ public class IndexPageViewModel : ViewModelBase
     /// The page view models are injected and reused, so each page is reset with Cleanup before it
     /// is navigated to.
     /// </summary>
-    public IndexPageViewModel(IFrameNavigationService navigationService, AudioClipsPageViewModel acpvm, AudioMergePageViewModel ampvm, AudioConvertPageViewModel audioConvertPage)
+    public IndexPageViewModel(IFrameNavigationService navigationService, AudioClipsPageViewModel audioClipsPage, AudioMergePageViewModel audioMergePage, AudioConvertPageViewModel audioConvertPage)
     {
 
         _navigationService = navigationService;
-        _acpvm = acpvm;
-        _ampvm = ampvm;
+        _audioClipsPageViewModel = audioClipsPage;
+        _audioMergePageViewModel = audioMergePage;
         _audioConvertPageViewModel = audioConvertPage;
         LeftButtonClickedCommand = new RelayCommand(LeftButtonClicked);
         RightButtonClickedCommand = new RelayCommand(RightButtonClicked);
@@ -59,7 +59,7 @@ public class IndexPageViewModel : ViewModelBase
     public void LeftButtonClicked()
     {
         // Resets the clips page before it opens.
-        _acpvm.Cleanup();
+        _audioClipsPageViewModel.Cleanup();
         _navigationService.NavigateTo("AudioClipsPage");
     }
 
@@ -68,7 +68,7 @@ public class IndexPageViewModel : ViewModelBase
     /// </summary>
     public void RightButtonClicked()
     {
-        _ampvm.Cleanup();
+        _audioMergePageViewModel.Cleanup();
         _navigationService.NavigateTo("AudioMergePage");
     }
 
@@ -88,7 +88,7 @@ public class IndexPageViewModel : ViewModelBase
     public void LeftButtonFileDropEvent(string sourceFilePath)
     {
         // The clips page takes a single path; the merge and convert pages take arrays.
-        _acpvm.SetSourceAsync(sourceFilePath);
+        _audioClipsPageViewModel.SetSourceAsync(sourceFilePath);
     }
 
     /// <summary>
@@ -97,7 +97,7 @@ public class IndexPageViewModel : ViewModelBase
     /// <param name="sourceFilePaths"></param>
     public void RightButtonFileDropEvent(params string[] sourceFilePaths)
     {
-        _ampvm.SetSourceAsync(sourceFilePaths);
+        _audioMergePageViewModel.SetSourceAsync(sourceFilePaths);
     }
 
     public void AudioConvertDropEvent(params string[] sourceFilePaths)
