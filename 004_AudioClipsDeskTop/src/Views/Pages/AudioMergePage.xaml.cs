@@ -93,10 +93,7 @@ namespace AudioClips.Desktop.Views.Pages
             ListBoxItem listBoxItem = sender as ListBoxItem;
             if (listBoxItem != null)
             {
-                if (listBoxItem != null)
-                {
-                    return;
-                }
+                return;
             }
             if (e.Data.GetDataPresent(System.Windows.DataFormats.FileDrop))
             {
