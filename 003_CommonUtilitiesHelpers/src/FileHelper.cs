@@ -23,19 +23,18 @@ namespace Common.Utilities.Helpers
         /// </summary>
         public static bool? IsFileBeingUsed(string filePath)
         {
-            string fileName = filePath;
-            if (!File.Exists(fileName))
+            if (!File.Exists(filePath))
             {
                 return null;
             }
             // The handle is closed at once so this check does not itself hold the file open.
-            var ptr = _lopen(fileName, OF_READWRITE | OF_SHARE_DENY_NONE);
+            var handle = _lopen(filePath, OF_READWRITE | OF_SHARE_DENY_NONE);
 
-            if (ptr == HFILE_ERROR)
+            if (handle == HFILE_ERROR)
             {
                 return true;
             }
-            CloseHandle(new IntPtr(ptr));
+            CloseHandle(new IntPtr(handle));
             return false;
         }
 
