@@ -141,15 +141,15 @@ namespace Common.ControlLibrary.UserControls
             }
 
             // Pixels per unit, with 32 px held back for the track ends; values count from Minimum.
-            // For example, width 232, Minimum 0 and Maximum 100 give s = 2. StartValue 20 then
-            // puts the left mask edge at 55, and EndValue 80 puts the right mask edge at 177.
-            var s = (ActualWidth - 32) / (Maximum - Minimum);
-            var s1 = s * (StartValue - Minimum) + 15;
-            var s2 = s * (EndValue - Minimum) + 17;
-            // The left mask covers from 0 to s1 and the right mask covers from s2 onward. The area
-            // between them stays unshaded.
-            StartRect = new Rect(0, 0, s1, ActualHeight);
-            EndRect = new Rect(s2, 0, ActualWidth, ActualHeight);
+            // For example, width 232, Minimum 0 and Maximum 100 give scale = 2. StartValue 20
+            // then puts the left mask edge at 55, and EndValue 80 puts the right mask edge at 177.
+            var scale = (ActualWidth - 32) / (Maximum - Minimum);
+            var startEdge = scale * (StartValue - Minimum) + 15;
+            var endEdge = scale * (EndValue - Minimum) + 17;
+            // The left mask covers from 0 to startEdge and the right mask covers from endEdge
+            // onward. The area between them stays unshaded.
+            StartRect = new Rect(0, 0, startEdge, ActualHeight);
+            EndRect = new Rect(endEdge, 0, ActualWidth, ActualHeight);
             // SelectionValue is only ever set here, so it follows every mask change.
             SelectionValue = EndValue - StartValue;
         }
