@@ -302,9 +302,9 @@ namespace AudioClips.Desktop.Views.Controls
 
             if (sender is System.Windows.Controls.Button button)
             {
-                if (button.Tag is string strRan)
+                if (button.Tag is string bound)
                 {
-                    switch (strRan)
+                    switch (bound)
                     {
                         case "start":
 
@@ -380,9 +380,9 @@ namespace AudioClips.Desktop.Views.Controls
             long delta = -1000000;
             if (sender is System.Windows.Controls.Button button)
             {
-                if (button.Tag is string strRan)
+                if (button.Tag is string bound)
                 {
-                    switch (strRan)
+                    switch (bound)
                     {
                         case "start":
 
@@ -493,7 +493,7 @@ namespace AudioClips.Desktop.Views.Controls
 
         private void TextBox_PreviewTextInput(object sender, System.Windows.Input.TextCompositionEventArgs e)
         {
-            if (sender is not System.Windows.Controls.TextBox textb)
+            if (sender is not System.Windows.Controls.TextBox textBox)
             {
                 return;
             }
@@ -503,9 +503,9 @@ namespace AudioClips.Desktop.Views.Controls
             Regex regex = new Regex(pattern);
             // The check runs on the text as it would read with the new input inserted at the
             // caret.
-            e.Handled = !regex.IsMatch(textb.Text.Insert(textb.SelectionStart, e.Text));
+            e.Handled = !regex.IsMatch(textBox.Text.Insert(textBox.SelectionStart, e.Text));
             // Trimming happens after the check and applies to the text already in the box.
-            textb.Text = textb.Text.Trim();
+            textBox.Text = textBox.Text.Trim();
         }
 
 #pragma warning restore CA2211
