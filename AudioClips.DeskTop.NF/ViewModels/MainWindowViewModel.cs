@@ -237,7 +237,7 @@ namespace AudioClips.DeskTop.NF.ViewModels
                 }
                 else
                 {
-                    Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "AudioClips"));
+                    Directory.CreateDirectory(tempFilePath);
                 }
                 #endregion 清除临时文件
             }
